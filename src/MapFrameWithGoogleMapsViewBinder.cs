@@ -225,19 +225,7 @@ namespace SolmeTix.Maps.Android.GoogleMaps
 
         protected override void Unbind()
         {
-            // Markers are unbound before removal and their tags cleared, so no binding or wrapper
-            // outlives the map.
-            if (_annotations?.Values != null)
-            {
-                foreach (var item in _annotations.Values)
-                {
-                    FrameBinder.Unbind(item);
-                    item.Remove();
-                    item.Tag = null;
-                }
-            }
-
-            _annotations?.Clear();
+            RemoveAnnotations();
 
             View.MyLocationEnabled = false;
             // Clear also removes map objects that were not tracked in the dictionary.
@@ -302,9 +290,8 @@ namespace SolmeTix.Maps.Android.GoogleMaps
                 var bounds = View.Projection.VisibleRegion.LatLngBounds;
                 var neLat = bounds.Northeast;
                 var swLat = bounds.Southwest;
-                // Swapped corners make up the viewport rectangle that the frame expects.
-                var top = new Location(swLat.Latitude, neLat.Longitude);
-                var bottom = new Location(neLat.Latitude, swLat.Longitude);
+                var top = new Location(neLat.Latitude, swLat.Longitude);
+                var bottom = new Location(swLat.Latitude, neLat.Longitude);
                 Frame.ViewPort = new LocationRect(top, bottom);
 
                 Frame.HeightToWidthAspect = Math.Abs(neLat.Longitude - swLat.Longitude) / Math.Abs( neLat.Latitude - swLat.Latitude);

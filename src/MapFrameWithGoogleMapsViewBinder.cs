@@ -327,7 +327,7 @@ namespace SolmeTix.Maps.Android.GoogleMaps
 
             public bool OnMyLocationButtonClick()
             {
-                if(View.MyLocationEnabled)
+                if(View.MyLocationEnabled && View.MyLocation != null)
                 Frame.UserLocation = new Location(View.MyLocation.Latitude,View.MyLocation.Longitude);
                 // Returning false leaves the map's own centring on the user's location in place.
                 return false;

@@ -42,11 +42,9 @@ namespace SolmeTix.Maps.Android.GoogleMaps
             if (_map != null)
                 View.OnPause();
 
-            // Clears the pending ready callback before the view is destroyed.
-            View.GetMapAsync(null);
-
             if(_map!= null)
             FrameBinder.Unbind(_map);
+            _map = null;
 
             View.OnDestroy();
             base.Unbind();

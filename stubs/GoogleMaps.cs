@@ -162,9 +162,9 @@ namespace Android.Gms.Maps
         public GoogleMap Map { get; private set; }
 
         /// <summary>
-        /// Waits for OnCreate; null clears the waiting callback.
+        /// Waits for OnCreate; like the host, refuses a null callback.
         /// </summary>
-        public void GetMapAsync(IOnMapReadyCallback callback) => _callback = callback;
+        public void GetMapAsync(IOnMapReadyCallback callback) => _callback = callback ?? throw new ArgumentNullException(nameof(callback));
 
         public void OnCreate(Android.OS.Bundle state)
         {

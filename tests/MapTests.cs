@@ -266,6 +266,11 @@ namespace Tests
         public void UserLocationFollowsTheLayerAndTheButtonOnlyWhenEnabled()
         {
             var map = Bind();
+            map.MyLocationEnabled = true;
+            map.MyLocationButtonClick.OnMyLocationButtonClick();
+            Assert.Null(_frame.UserLocation);
+
+            map.MyLocationEnabled = false;
             map.MyLocation = new Android.Locations.Location { Latitude = 1, Longitude = 2 };
 
             map.MyLocationButtonClick.OnMyLocationButtonClick();

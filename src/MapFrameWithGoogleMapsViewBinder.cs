@@ -104,25 +104,25 @@ namespace SolmeTix.Maps.Android.GoogleMaps
                 return;
             {
                 var bounds = View.Projection.VisibleRegion.LatLngBounds;
-                var neLat = bounds.Northeast;
-                var swLat = bounds.Southwest;
+                var northeast = bounds.Northeast;
+                var southwest = bounds.Southwest;
                 
                 // Width over height in degrees of the visible region; an area 2 wide and 1 high
                 // gives 2.
-                Frame.HeightToWidthAspect = Math.Abs(neLat.Longitude - swLat.Longitude) / Math.Abs( neLat.Latitude - swLat.Latitude);
+                Frame.HeightToWidthAspect = Math.Abs(northeast.Longitude - southwest.Longitude) / Math.Abs( northeast.Latitude - southwest.Latitude);
                 
                 var top = Frame.ViewPort.TopLeft;
                 var bottom = Frame.ViewPort.BottomRight;
                 // The frame viewport is given as top-left and bottom-right, so northeast takes the
                 // top latitude with the right longitude, and southwest the bottom latitude with
                 // the left longitude.
-                neLat = new global::Android.Gms.Maps.Model.LatLng(top.Latitude, bottom.Longitude);
-                swLat = new global::Android.Gms.Maps.Model.LatLng(bottom.Latitude, top.Longitude);
+                northeast = new global::Android.Gms.Maps.Model.LatLng(top.Latitude, bottom.Longitude);
+                southwest = new global::Android.Gms.Maps.Model.LatLng(bottom.Latitude, top.Longitude);
                 try
                 {
                     // Errors from building the bounds or moving the camera are swallowed, so the
                     // camera just stays where it is.
-                    var camera = CameraUpdateFactory.NewLatLngBounds(new LatLngBounds(swLat, neLat),0);
+                    var camera = CameraUpdateFactory.NewLatLngBounds(new LatLngBounds(southwest, northeast),0);
 
                     View.AnimateCamera(camera);
                 }
@@ -254,20 +254,20 @@ namespace SolmeTix.Maps.Android.GoogleMaps
 
             public View GetInfoContents(Marker marker)
             {
-                var x = FrameBinder.GetBindedFrame(marker);
-                var type = Frame.GetItemType(x);
-                var view = Adapter.CreateInfoContent(marker, x, type);
-                FrameBinder.Bind(view, x);
+                var item = FrameBinder.GetBindedFrame(marker);
+                var type = Frame.GetItemType(item);
+                var view = Adapter.CreateInfoContent(marker, item, type);
+                FrameBinder.Bind(view, item);
                 return view;
             }
             public View GetInfoWindow(Marker marker)
             {
                 // Throws if the marker has no JavaWrapper tag, which only markers made by
                 // CreateAnnotation carry.
-                var x = ((JavaWrapper)marker.Tag).Item as object;
-                var type = Frame.GetItemType(x);
-                var view = Adapter.CreateInfoWindow(marker,x, type);
-                FrameBinder.Bind(view, x);
+                var item = ((JavaWrapper)marker.Tag).Item as object;
+                var type = Frame.GetItemType(item);
+                var view = Adapter.CreateInfoWindow(marker,item, type);
+                FrameBinder.Bind(view, item);
                 return view;
             }
 
@@ -288,13 +288,13 @@ namespace SolmeTix.Maps.Android.GoogleMaps
                 var zoom = (int)Math.Round(20.0 * ((double)position.Zoom / (double)View.MaxZoomLevel));
                 Frame.ZoomLevel = zoom;
                 var bounds = View.Projection.VisibleRegion.LatLngBounds;
-                var neLat = bounds.Northeast;
-                var swLat = bounds.Southwest;
-                var top = new Location(neLat.Latitude, swLat.Longitude);
-                var bottom = new Location(swLat.Latitude, neLat.Longitude);
+                var northeast = bounds.Northeast;
+                var southwest = bounds.Southwest;
+                var top = new Location(northeast.Latitude, southwest.Longitude);
+                var bottom = new Location(southwest.Latitude, northeast.Longitude);
                 Frame.ViewPort = new LocationRect(top, bottom);
 
-                Frame.HeightToWidthAspect = Math.Abs(neLat.Longitude - swLat.Longitude) / Math.Abs( neLat.Latitude - swLat.Latitude);
+                Frame.HeightToWidthAspect = Math.Abs(northeast.Longitude - southwest.Longitude) / Math.Abs( northeast.Latitude - southwest.Latitude);
                 }
                 finally{
                     // Listening resumes even if a write above throws.
@@ -305,14 +305,14 @@ namespace SolmeTix.Maps.Android.GoogleMaps
             public void OnInfoWindowClick(Marker marker)
             {
                 // The frame must also be an IListFrame, or the cast throws.
-                var x = ((JavaWrapper)marker.Tag).Item as object;
-                ((IListFrame)Frame).ItemClick(x);
+                var item = ((JavaWrapper)marker.Tag).Item as object;
+                ((IListFrame)Frame).ItemClick(item);
             }
 
             public void OnInfoWindowLongClick(Marker marker)
             {
-                var x = ((JavaWrapper)marker.Tag).Item as object;
-                ((IListFrame)Frame).ItemLongClick(x);
+                var item = ((JavaWrapper)marker.Tag).Item as object;
+                ((IListFrame)Frame).ItemLongClick(item);
             }
 
             public void OnMapClick(global::Android.Gms.Maps.Model.LatLng point)
@@ -356,8 +356,8 @@ namespace SolmeTix.Maps.Android.GoogleMaps
                 // the same instance as the stored one.
                 if (_annotations.Values.Any(x => x.Id == marker.Id))
                 {
-                    var fv = _annotations.First(x => x.Value.Id == marker.Id);
-                    _onClick?.Invoke(fv.Key);
+                    var entry = _annotations.First(x => x.Value.Id == marker.Id);
+                    _onClick?.Invoke(entry.Key);
                     
                 }
                 // False keeps the map's default marker click behaviour, showing the info window.

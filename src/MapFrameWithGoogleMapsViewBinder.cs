@@ -40,7 +40,7 @@ namespace SolmeTix.Maps.Android.GoogleMaps
             View.SetInfoWindowAdapter(_googleMapAdapter);
 
             var pos = CameraPosition.InvokeBuilder();
-            pos.Target((Frame.Center).ConvertLocation());
+            pos.Target(Frame.Center.ConvertLocation());
             // The frame zoom runs from 0 to 20 and is scaled to the map's maximum; with a maximum
             // of 21, frame zoom 10 gives round(10.5) = 10.
             pos.Zoom((int)Math.Round(View.MaxZoomLevel * (Frame.ZoomLevel / 20.0)));
@@ -178,7 +178,7 @@ namespace SolmeTix.Maps.Android.GoogleMaps
             
             // Same 0–20 scaling as in Bind; a changed zoom keeps the frame centre.
             var zoom = (int)Math.Round(View.MaxZoomLevel * (Frame.ZoomLevel / 20.0));
-            MoveCameraToPosition(Frame.Center, zoom); ;
+            MoveCameraToPosition(Frame.Center, zoom);
         }
 
         void UpdateCenter()
@@ -214,7 +214,7 @@ namespace SolmeTix.Maps.Android.GoogleMaps
                 return;
 
             var pos = CameraPosition.InvokeBuilder();
-            pos.Target((loc).ConvertLocation());
+            pos.Target(loc.ConvertLocation());
             pos.Zoom(zoom);
             pos.Bearing(bearing);
             pos.Tilt(tilt);
@@ -264,7 +264,7 @@ namespace SolmeTix.Maps.Android.GoogleMaps
             {
                 // Throws if the marker has no JavaWrapper tag, which only markers made by
                 // CreateAnnotation carry.
-                var item = ((JavaWrapper)marker.Tag).Item as object;
+                var item = ((JavaWrapper)marker.Tag).Item;
                 var type = Frame.GetItemType(item);
                 var view = Adapter.CreateInfoWindow(marker,item, type);
                 FrameBinder.Bind(view, item);
@@ -282,10 +282,10 @@ namespace SolmeTix.Maps.Android.GoogleMaps
                 try
                 {
 
-                Frame.Center = (position.Target).ConvertLocation();
+                Frame.Center = position.Target.ConvertLocation();
 
                 // Reverse of the 0–20 scaling; map zoom 10.5 with a maximum of 21 gives 10.
-                var zoom = (int)Math.Round(20.0 * ((double)position.Zoom / (double)View.MaxZoomLevel));
+                var zoom = (int)Math.Round(20.0 * ((double)position.Zoom / View.MaxZoomLevel));
                 Frame.ZoomLevel = zoom;
                 var bounds = View.Projection.VisibleRegion.LatLngBounds;
                 var northeast = bounds.Northeast;
@@ -305,13 +305,13 @@ namespace SolmeTix.Maps.Android.GoogleMaps
             public void OnInfoWindowClick(Marker marker)
             {
                 // The frame must also be an IListFrame, or the cast throws.
-                var item = ((JavaWrapper)marker.Tag).Item as object;
+                var item = ((JavaWrapper)marker.Tag).Item;
                 ((IListFrame)Frame).ItemClick(item);
             }
 
             public void OnInfoWindowLongClick(Marker marker)
             {
-                var item = ((JavaWrapper)marker.Tag).Item as object;
+                var item = ((JavaWrapper)marker.Tag).Item;
                 ((IListFrame)Frame).ItemLongClick(item);
             }
 
